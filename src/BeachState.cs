@@ -113,7 +113,7 @@ public class BeachState : SceneState {
     waitingTimer -= Time.deltaTime;
     // The fox fidgets every 4 to 10 seconds, but only while the first card is not being gazed at;
     // a missed chance keeps the timer negative so it fires as soon as gaze leaves.
-    if (waitingTimer < 0f && infoItems[0].Target.GazeState == GazeTarget.GazeStateType.None) {
+    if (waitingTimer < 0f && infoItems[0].Target.GazeState == GazeState.None) {
       waitingTimer = 4 + Random.value * 6;
       foxAnimation.SitLeanRight();
     }

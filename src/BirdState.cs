@@ -230,6 +230,10 @@ public class BirdState : SceneState
         // does not stack subscriptions.
         birdOne.OnGazeCompleted += BirdOneGazeCompleted;
         birdTwo.OnGazeCompleted += BirdTwoGazeCompleted;
+        for (int i = 0; i < cliffBirds.Length; i++)
+        {
+            cliffBirds[i].OnGazeCompleted += CliffBirdGazeComplete;
+        }
     }
 
     public override bool BeginExitState(SceneStateMachine context)
@@ -237,6 +241,10 @@ public class BirdState : SceneState
         context.FadeOutScene(TransitionDuration);
         birdOne.OnGazeCompleted -= BirdOneGazeCompleted;
         birdTwo.OnGazeCompleted -= BirdTwoGazeCompleted;
+        for (int i = 0; i < cliffBirds.Length; i++)
+        {
+            cliffBirds[i].OnGazeCompleted -= CliffBirdGazeComplete;
+        }
         // With navState set to None, any gaze callback arriving during the fade-out does nothing.
         navState = NavState.None;
         return false;
@@ -271,7 +279,7 @@ public class BirdState : SceneState
     {
         // The whales keep swimming while the scene fades out.
         whale1.localPosition += whaleSpeed * Time.deltaTime * whale1.forward;
-        whale2.localPosition += whaleSpeed * Time.deltaTime * whale1.forward;
+        whale2.localPosition += whaleSpeed * Time.deltaTime * whale2.forward;
 
         transitionTimer += Time.deltaTime;
 
@@ -296,7 +304,7 @@ public class BirdState : SceneState
         didntTurnMyHeadTimer += Time.deltaTime;
 
         whale1.localPosition += whaleSpeed * Time.deltaTime * whale1.forward;
-        whale2.localPosition += whaleSpeed * Time.deltaTime * whale1.forward;
+        whale2.localPosition += whaleSpeed * Time.deltaTime * whale2.forward;
 
         switch (navState) {
             case NavState.Preflight:
