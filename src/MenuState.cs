@@ -15,8 +15,13 @@ public class MenuState : SceneState {
   [SerializeField]
   GazeTarget playAllChoice;
 
+  TextState[] sceneTexts;
+
   public override void StateAwake(SceneStateMachine context) {
     menu.SetActive(false);
+    sceneTexts = new TextState[] {
+      context.birdTextState, context.fishingTextState, context.beachTextState, context.flowerTextState, context.auroraTextState
+    };
   }
 
   public override void PrimeState(SceneStateMachine context) {
@@ -59,9 +64,6 @@ public class MenuState : SceneState {
   }
 
   public override void DoUpdate(SceneStateMachine context) {
-    TextState[] sceneTexts = {
-      context.birdTextState, context.fishingTextState, context.beachTextState, context.flowerTextState, context.auroraTextState
-    };
     for (int i = 0; i < sceneChoices.Length; ++i) {
       if (sceneChoices[i].GazeState == GazeState.Completed) {
         context.TransitionToTargetState(sceneTexts[i]);
