@@ -48,19 +48,13 @@ public class Session {
         scene.Head.LookAt(scene[words[1]].transform.position);
         break;
       case "trigger":
-        GvrViewer.Instance.Triggered = true;
-        Frame();
-        GvrViewer.Instance.Triggered = false;
+        Press(pressed => GvrViewer.Instance.Triggered = pressed);
         break;
       case "back":
-        GvrViewer.Instance.BackButtonPressed = true;
-        Frame();
-        GvrViewer.Instance.BackButtonPressed = false;
+        Press(pressed => GvrViewer.Instance.BackButtonPressed = pressed);
         break;
       case "tilt":
-        GvrViewer.Instance.Tilted = true;
-        Frame();
-        GvrViewer.Instance.Tilted = false;
+        Press(pressed => GvrViewer.Instance.Tilted = pressed);
         break;
       case "dump":
         Dump();
@@ -74,11 +68,21 @@ public class Session {
     return float.Parse(word, CultureInfo.InvariantCulture);
   }
 
+  /// <summary>
+  /// Holds a headset button for one frame.
+  /// </summary>
+  void Press(Action<bool> button) {
+    button(true);
+    Frame();
+    button(false);
+  }
+
   void Frame() {
     EngineLoop.Frame(FrameTime);
-    if (State != lastState) {
-      lastState = State;
-      Console.WriteLine("[{0:F2}s] state: {1}", Time.time, lastState);
+    string state = State;
+    if (state != lastState) {
+      lastState = state;
+      Console.WriteLine("[{0:F2}s] state: {1}", Time.time, state);
     }
   }
 
