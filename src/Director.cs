@@ -372,7 +372,7 @@ public class Director : MonoBehaviour {
 			// start preload of first next movie
 			for(int i = currentIndex + 1; i < sequenceCount; i++) {
 				Sequence sequence = sequences[i];
-				if (sequence && !String.IsNullOrEmpty(sequence.moviePath) && !sequence.preloaded && !activeDownloads.Contains(sequence.cachePath) && !File.Exists(sequence.cachePath)) {
+				if (sequence && !String.IsNullOrEmpty(sequence.moviePath) && !sequence.preloaded && !_IsDownloading(sequence.cachePath) && !File.Exists(sequence.cachePath)) {
 					lock (activeDownloads) {
 						activeDownloads.Add(sequence.cachePath);
 					}
@@ -392,7 +392,7 @@ public class Director : MonoBehaviour {
 		if (!Application.isEditor && currentSequence != null && !String.IsNullOrEmpty(currentSequence.moviePath)) {
 			if (currentSequence.preloaded) {
 				currentMoviePath = currentSequence.moviePath;
-			} else if (File.Exists(currentSequence.cachePath) && !activeDownloads.Contains(currentSequence.cachePath)) {
+			} else if (File.Exists(currentSequence.cachePath) && !_IsDownloading(currentSequence.cachePath)) {
 				currentMoviePath = "file://" + currentSequence.cachePath;
 			}
 		}
@@ -450,7 +450,7 @@ public class Director : MonoBehaviour {
 				}
 			}
 
-			if (currentSequence.leftEyeCrop && currentSequence.rightEyeCrop) {
+			if (currentSequence.leftEyeCrop && currentSequence.rightEyeCrop && compositeCamera) {
 				float normalizedVideoTime = 0;
 				if (!Application.isEditor && playerCtrl.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING) {
 					// Playback position as a 0..1 fraction, the same scale as the crop curve keys;
@@ -543,7 +543,7 @@ public class Director : MonoBehaviour {
 				rightEyeRenderer.material.mainTextureOffset = texRE;
 				rightEyeRenderer.material.mainTextureScale = sizeRE;
 				
-				rightEyeRenderer.transform.position = currentSequence.mono ? transform.position : leftEye.transform.position;
+				rightEyeRenderer.transform.position = currentSequence.mono ? transform.position : rightEye.transform.position;
 				rightEyeRenderer.transform.rotation = anchor.rotation;
 				rightEyeRenderer.transform.Rotate(Vector3.up, 180);
 			}
@@ -632,6 +632,15 @@ public class Director : MonoBehaviour {
 			Debug.Log("Downloaded " + newCachePath);
 		} else {
 			Debug.Log("Failed to DL: " + e.Error);
+		}
+	}
+	
+	/// <summary>
+	/// Reads the download list under its lock, since DownloadFileCompleted changes it on a worker thread.
+	/// </summary>
+	bool _IsDownloading(string path) {
+		lock (activeDownloads) {
+			return activeDownloads.Contains(path);
 		}
 	}
 	
