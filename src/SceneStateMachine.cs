@@ -247,9 +247,7 @@ public sealed class SceneStateMachine : MonoBehaviour {
 
   void Start () {
     // GetInt returns 0 when the key is absent, which is how a first launch is detected.
-    int isFirstRun = PlayerPrefs.GetInt(IS_FIRST_RUN_KEY);
-
-    if (isFirstRun > 0) {
+    if (PlayerPrefs.GetInt(IS_FIRST_RUN_KEY) > 0) {
       hasRunBefore = true;
       playAll = false;
       lookDownSkip.SetActive(false);
@@ -327,9 +325,7 @@ public sealed class SceneStateMachine : MonoBehaviour {
       if (currentState != null) {
         // A true return means the state finished exiting immediately, so the swap happens in this
         // same call.
-        bool completedEntry = currentState.BeginExitState(this);
-        
-        if (completedEntry) {
+        if (currentState.BeginExitState(this)) {
           currentState.ExitState(this);
           currentState = targetState;
           currentState.EnterState(this);
@@ -356,9 +352,7 @@ public sealed class SceneStateMachine : MonoBehaviour {
     // swap, so a state can be entered mid-frame before its LateUpdate.
     if (currentState != null) {
       if (exitingState) {
-        bool completedExit = currentState.DoExitUpdate(this);
-        
-        if (completedExit) {
+        if (currentState.DoExitUpdate(this)) {
           currentState.ExitState(this);
           currentState = targetState;
           currentState.EnterState(this);
@@ -373,9 +367,7 @@ public sealed class SceneStateMachine : MonoBehaviour {
   void LateUpdate() {
     if (currentState != null) {
       if (exitingState) {
-        bool completedExit = currentState.DoExitLateUpdate(this);
-        
-        if (completedExit) {
+        if (currentState.DoExitLateUpdate(this)) {
           currentState.ExitState(this);
           currentState = targetState;
           currentState.EnterState(this);
