@@ -64,7 +64,7 @@ public static class SizzleUtils
 		uvs[uvs.Length - 1] = Vector2.zero;
 		for(int i = 0; i < slicesLatitude; i++)
 			for(int j = 0; j <= slicesLongitude; j++ )
-				uvs[j + i * (slicesLongitude + 1) + 1] = new Vector2((float)j / (float)(slicesLongitude), 1f - (float)(i + 1) / (float)(slicesLatitude + 1) );
+				uvs[j + i * (slicesLongitude + 1) + 1] = new Vector2((float)j / slicesLongitude, 1f - (float)(i + 1) / (slicesLatitude + 1) );
 		
 		//assign triangles
 		//last level of spherical segments plus triangles that connect slice i with i+1
