@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules that the tour's jobs rest on: gaze, fades, walking, springs, curves and light.
+/// The rules that the tour rests on: gaze, fades, walking, springs, curves and light.
 /// </summary>
 public class RuleTests {
   [Fact]

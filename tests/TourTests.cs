@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The tour's jobs, each run from the start as a viewer would.
+/// What the tour does, each part run from the start as a viewer would.
 /// </summary>
 public class TourTests {
   [Fact]
